@@ -95,6 +95,7 @@ namespace Brarito.NAnt.StuDiscs.Tasks
 
         private static void LogWrapper(string message, Exception e)
         {
+            Console.WriteLine(e == null ? message : message + Environment.NewLine + e);
         }
     }
 }

@@ -37,6 +37,22 @@ namespace Brarito.NAnt.StuDiscs.Tasks
                 {
                     DataRow row = rowView.Row;
                     long currentTitle = Convert.ToInt64(row["TitleID"]);
+                   if (lastTitle == -1)
+                   {
+                        lastTitle = currentTitle;
+                        titleName = db.GetTitleName(lastTitle).Replace(",", " ");
+                        titleCount = 0;
+                    }
+
+                    if (currentTitle != lastTitle)
+                    {
+                        writer.WriteLine(GetLine(titleName, titleCount, onHandCount));
+                        lastTitle = currentTitle;
+                        titleName = db.GetTitleName(lastTitle).Replace(",", " ");
+                        titleCount = 0;
+                        onHandCount = -1;
+                    }
+
                     if (row["OnHandCount"] != DBNull.Value)
                     {
                         onHandCount = Convert.ToInt32(row["OnHandCount"]);
@@ -45,22 +61,6 @@ namespace Brarito.NAnt.StuDiscs.Tasks
                     else
                     {
                         Log(Level.Warning, string.Format("Current On Hand Count is NULL for Title {0}", currentTitle));
-                    }
-
-                   if (lastTitle == -1)
-                   {
-                        lastTitle = currentTitle;
-                        titleName = db.GetTitleName(lastTitle).Replace(",", " ");
-                        titleCount = 1;
-                    }
-
-                    if (currentTitle != lastTitle)
-                    {
-                        writer.WriteLine(GetLine(titleName, titleCount, onHandCount));
-                        lastTitle = currentTitle;
-                        titleName = db.GetTitleName(lastTitle).Replace(",", " ");
-                        titleCount = 1;
-                        continue;
                     }
 
                     titleCount++;

@@ -1,0 +1,8 @@
+using NAnt.Core;
+
+namespace Brarito.NAnt.Core
+{
+    public abstract class TaskBase : Task
+    {
+    }
+}
