@@ -34,6 +34,7 @@ namespace Brarito.NAnt.StuDiscs.Tasks.Tests
             ClientDatabase db = new ClientDatabase(new StuDiscsTask());
             Assert.Equal("Up, Up and Away", db.GetTitleName(12));
             Assert.Equal("N/A", db.GetTitleName(30));
+            Assert.Equal("N/A", db.GetTitleName(99));
         }
 
         [Fact]

@@ -46,7 +46,7 @@ namespace Brarito.NAnt.StuDiscs.Tasks
             string titleName = null;
             try
             {
-                titleName = (string)cmd.ExecuteScalar();
+                titleName = (string)cmd.ExecuteScalar() ?? "N/A";
                 _task.Log(Level.Warning, "Title Found: " + titleName);
             }
             catch (Exception e)
