@@ -1,5 +1,4 @@
 using System;
-using System.Security.Cryptography;
 using System.Reflection;
 using System.Diagnostics;
 using System.Data;
@@ -75,22 +74,19 @@ namespace Brarito.NAnt.StuDiscs.Tasks
         {
             lock (this)
             {
-                Type stuRule = RuleAssembly.GetType(GetRuleAlias());
-                MethodInfo execute = stuRule.GetMethod("Execute");
+                Type ruleType = RuleAssembly.GetType(GetRuleAlias());
+                MethodInfo execute = ruleType.GetMethod("Execute");
                 object[] parameters = new object[] { new object[] { } };
                 Initialize();
-                DataSet titles = (DataSet)execute.Invoke(_rule, parameters);
-                return titles;
+                return (DataSet)execute.Invoke(_rule, parameters);
             }
         }
 
         protected virtual string GetRuleAlias()
         {
-            string ruleAlias;
             object[] attrs = RuleAssembly.GetCustomAttributes(typeof(AssemblyDefaultAliasAttribute), false);
             AssemblyDefaultAliasAttribute att = (AssemblyDefaultAliasAttribute)attrs[0];
-            ruleAlias = att.DefaultAlias;
-            return ruleAlias;
+            return att.DefaultAlias;
         }
 
         private static void LogWrapper(string message, Exception e)
