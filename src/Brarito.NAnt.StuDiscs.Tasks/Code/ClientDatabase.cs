@@ -38,9 +38,7 @@ namespace Brarito.NAnt.StuDiscs.Tasks
         
         public string GetTitleName(long titleId)
         {          
-            string s = "SELECT Long_title_name FROM Title WHERE TITLEID = " + titleId;
-           
-            OleDbCommand cmd = new OleDbCommand(s, new OleDbConnection(_connectionString));
+            OleDbCommand cmd = new OleDbCommand("SELECT Long_title_name FROM Title WHERE TITLEID = " + titleId, new OleDbConnection(_connectionString));
             cmd.Connection.Open();
 
             string titleName = null;
